@@ -785,8 +785,17 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             m_formName = "_POPUP_MATERIAL_PICKER_";
         }
 
+        /// <summary>
+        /// Raised when the user makes a selection; the sender is the MaterialSpecificationControl holding it.
+        /// </summary>
+        public event EventHandler MaterialSelected;
+
         void ReturnDataToCallback()
         {
+            if (null != MaterialSelected)
+            {
+                MaterialSelected(m_matEditor, EventArgs.Empty);
+            }
         }
 
 
