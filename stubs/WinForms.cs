@@ -30,25 +30,24 @@ namespace Bentley.MstnPlatformNET.WinForms
     {
         private SystemAddIn m_addIn;
 
-        /// <summary>Make the form a popup window of the add-in; the host shows it when its message loop next idles.</summary>
+        /// <summary>Make the form a popup window of the add-in, frameless like a drop-down; the host shows it when its message loop runs.</summary>
         public void AttachToPopupWindow(SystemAddIn addIn)
         {
             m_addIn = addIn;
-            FormBorderStyle = FormBorderStyle.FixedToolWindow;
-            Application.Idle += ShowWhenIdle;
+            FormBorderStyle = FormBorderStyle.None;
+            CreateHandle();
+            BeginInvoke(new MethodInvoker(ShowIfAttached));
         }
 
         /// <summary>Detach the form from the host's windows.</summary>
         public void DetachFromMicroStation()
         {
-            Application.Idle -= ShowWhenIdle;
             m_addIn = null;
         }
 
-        private void ShowWhenIdle(object sender, System.EventArgs e)
+        private void ShowIfAttached()
         {
-            Application.Idle -= ShowWhenIdle;
-            if (null != m_addIn && !IsDisposed)
+            if (null != m_addIn)
             {
                 Show();
             }

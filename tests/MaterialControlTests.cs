@@ -202,4 +202,33 @@ public class MaterialControlTests : IMaterialControlUser, IDisposable
             Environment.SetEnvironmentVariable("ASPECT_OVERRIDE_BUTTONS", null);
         }
     }
+
+    class Dialog : MaterialDialog
+    {
+        public Dialog() : base("Metals", null, true, false, true) { }
+        public Form Adapter { get { return m_adapter; } }
+    }
+
+    [Fact]
+    public void TheDialogPopsUpTheControlAndHandsBackThePick()
+    {
+        Dialog dialog = new Dialog();
+        MaterialSpecificationControl picked = null;
+        dialog.MaterialSelected += (sender, e) => picked = (MaterialSpecificationControl)sender;
+        Assert.Equal(0, dialog.ShowDialog());
+        Application.DoEvents();    // the host's message loop shows the popup
+        Assert.True(dialog.Adapter.Visible);
+        MaterialSpecificationControl control = (MaterialSpecificationControl)dialog.Adapter.Controls[0];
+        Assert.Equal(control.Size, dialog.Adapter.Size);
+        ListView list = (ListView)Part(control, "PreviewListView");
+        list.Items[1].Selected = true;
+        Raise(list, "OnClick");
+        Assert.Equal(new object[] { "Brass", "Metals", 1 }, new object[] { picked.MaterialName, picked.PaletteName, picked.PaletteType });
+
+        dialog.DestroyTopLevelForm(true);
+        Assert.True(dialog.Adapter.IsDisposed);
+        Assert.Equal(0, dialog.ShowDialog());    // the form is made anew
+        Assert.NotEmpty(dialog.Adapter.Controls);
+        dialog.DestroyTopLevelForm(true);
+    }
 }
