@@ -30,13 +30,13 @@ public class MaterialControlTests : IMaterialControlUser, IDisposable
         Directory.Delete(m_folder, true);
     }
 
-    internal static Control Part(Control control, string name)
+    static Control Part(Control control, string name)
     {
         return control.Controls[name];
     }
 
     // Raise a control's event as Windows Forms does, e.g. Raise(button, "OnClick")
-    internal static void Raise(Control control, string method)
+    static void Raise(Control control, string method)
     {
         typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
     }
