@@ -24,9 +24,10 @@ namespace Bentley.MstnPlatformNET
             List<string> names = new List<string>();
             foreach (string line in System.IO.File.ReadAllLines(path))
             {
-                if (0 != line.Trim().Length)
+                string name = line.Trim();
+                if (0 != name.Length)
                 {
-                    names.Add(line.Trim());
+                    names.Add(name);
                 }
             }
             MaterialNames = names.ToArray();
