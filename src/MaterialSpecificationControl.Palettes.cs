@@ -67,7 +67,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             m_paletteFile = palette.File;
             m_paletteType = palette.Type;
 
-            m_userControl.Finished();
+            m_controlUser.Finished();
         }
     }
 }

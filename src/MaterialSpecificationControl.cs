@@ -58,7 +58,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
         private bool m_showOverrideButtons;
         private bool m_showInternals;
         private bool m_showRemoveButton;
-        private IMaterialControlUser m_userControl;
+        private IMaterialControlUser m_controlUser;
         private MaterialControlState m_state;
         private Bentley.UI.Controls.WinForms.DpiUtilities m_dpiUtils;
 
@@ -84,7 +84,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = material;
                 m_paletteName = palette;
-                m_userControl = userControl;
+                m_controlUser = userControl;
                 m_showOverrideButtons = showOverrideButtons;
                 m_showInternals = showInternalPalette;
                 m_override = initialOverride;
@@ -121,7 +121,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = string.Empty;
                 m_paletteName = string.Empty;
-                m_userControl = controlUser;
+                m_controlUser = controlUser;
                 m_showOverrideButtons = true;
                 m_showInternals = showInternalPalette;
                 m_override = initialOverride;
@@ -158,7 +158,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = material;
                 m_paletteName = palette;
-                m_userControl = controlUser;
+                m_controlUser = controlUser;
                 m_showOverrideButtons = true;
                 m_showInternals = showInternalPalette;
                 m_override = initialOverride;
@@ -195,7 +195,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = material;
                 m_paletteName = palette;
-                m_userControl = controlUser;
+                m_controlUser = controlUser;
                 m_showOverrideButtons = false;
                 m_showInternals = showInternalPalette;
                 m_override = true;
@@ -232,7 +232,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = material;
                 m_paletteName = palette;
-                m_userControl = controlUser;
+                m_controlUser = controlUser;
                 m_showOverrideButtons = false;
                 m_showInternals = showInternalPalette;
                 m_override = true;
@@ -269,7 +269,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = material;
                 m_paletteName = palette;
-                m_userControl = controlUser;
+                m_controlUser = controlUser;
                 m_showOverrideButtons = false;
                 m_showInternals = false;
                 m_override = true;
@@ -307,7 +307,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             {
                 m_materialName = string.Empty;
                 m_paletteName = string.Empty;
-                m_userControl = controlUser;
+                m_controlUser = controlUser;
                 m_showOverrideButtons = false;
                 m_showInternals = false;
                 m_override = true;
@@ -394,7 +394,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
 		// if there's an initial palette set, attempt to locate it and display it
         private void SelectInitialSelection()
         {
-            int matSelection = 0;
+            int paletteIndex = 0;
             if (m_paletteCombo.Items.Count > 0)
             {
                 if (null == m_paletteName || m_paletteName.Equals(string.Empty))
@@ -403,13 +403,13 @@ namespace Bentley.MstnPlatformNET.MaterialControl
                 }
                 if (null != m_paletteName)
                 {
-                    matSelection = m_paletteCombo.FindStringExact(m_paletteName);
-                    if (matSelection < 0)
+                    paletteIndex = m_paletteCombo.FindStringExact(m_paletteName);
+                    if (paletteIndex < 0)
                     {
-                        matSelection = 0;
+                        paletteIndex = 0;
                     }
                 }
-                m_paletteCombo.SelectedIndex = matSelection;
+                m_paletteCombo.SelectedIndex = paletteIndex;
             }
         }
 
@@ -518,7 +518,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             m_materialName = string.Empty;
             m_paletteName = string.Empty;
 
-            m_userControl.Finished();
+            m_controlUser.Finished();
         }
 
 		// We want to set the override flag to true and then send the notification message
@@ -527,7 +527,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             m_override = true;
             m_overrideButtonClicked = true;
 
-            m_userControl.Finished();
+            m_controlUser.Finished();
         }
 
 		// We want to set the override flag to false and then send the notification message
@@ -536,7 +536,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             m_override = false;
             m_overrideButtonClicked = true;
 
-            m_userControl.Finished();
+            m_controlUser.Finished();
         }
 
 
@@ -591,15 +591,15 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             if (m_showRemoveButton)
             {
                 m_removeBox = new Button();
-                Bentley.MstnPlatformNET.WinForms.Icon ctxIcon = new Bentley.MstnPlatformNET.WinForms.Icon("Delete", IconType.Windows, IconStyle.Normal, ColorIndex.Default, ref iconSize);
-                if (ctxIcon != null)
+                Bentley.MstnPlatformNET.WinForms.Icon removeIcon = new Bentley.MstnPlatformNET.WinForms.Icon("Delete", IconType.Windows, IconStyle.Normal, ColorIndex.Default, ref iconSize);
+                if (removeIcon != null)
                 {
-                    System.Drawing.Icon osIcon = ctxIcon.GetIcon();
+                    System.Drawing.Icon osIcon = removeIcon.GetIcon();
                     if (osIcon != null)
                     {
                         m_removeBox.Image = osIcon.ToBitmap();
                     }
-                    ((IDisposable)ctxIcon).Dispose();
+                    ((IDisposable)removeIcon).Dispose();
                 }
                 m_removeBox.Location = m_asListBox.Location + new System.Drawing.Size(20, 0);
                 m_removeBox.Name = "Remove";
@@ -755,7 +755,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
 
         string m_palette;
         string m_name;
-        bool m_wantOverrideButttons;
+        bool m_wantOverrideButtons;
         bool m_initialOverrideState;
         bool m_showRemoveButton;
 
@@ -778,7 +778,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
         {
             m_name = name;
             m_palette = palette;
-            m_wantOverrideButttons = wantOverrideButttons;
+            m_wantOverrideButtons = wantOverrideButttons;
             m_initialOverrideState = initialOverrideState;
             m_showRemoveButton = showRemoveButton;
 
@@ -814,7 +814,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             if (null == m_pickerControl) { return RETURN_SUCCESS; }
 
             // Create the editor control
-            m_matEditor = new MaterialSpecificationControl(m_name, m_palette, this, true, backColor, this.m_initialOverrideState, m_wantOverrideButttons, m_showRemoveButton);
+            m_matEditor = new MaterialSpecificationControl(m_name, m_palette, this, true, backColor, m_initialOverrideState, m_wantOverrideButtons, m_showRemoveButton);
             if (null == m_matEditor)
             {
                 return RETURN_ERROR;
