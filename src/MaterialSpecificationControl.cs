@@ -372,18 +372,14 @@ namespace Bentley.MstnPlatformNET.MaterialControl
 		// Gets the default dimensions for the popup window
         private void GetDimensions()
         {
-            int minimumWindowSize;
-            int smallIconDialogWidth;
-            int scrollBarWidth;
-
             int iconSpacing = GetSystemMetrics(SM_CXICONSPACING);
             int smallIconWidth = GetSystemMetrics(SM_CXSMICON);
-            scrollBarWidth = GetSystemMetrics(SM_CXVSCROLL);
-            smallIconDialogWidth = ApplyAspectRatio((36 - smallIconWidth) * 2 + iconSpacing, "ASPECT_OVERRIDE_MATERIAL_CONTROL_TOPROW");
+            int scrollBarWidth = GetSystemMetrics(SM_CXVSCROLL);
+            int smallIconDialogWidth = ApplyAspectRatio((36 - smallIconWidth) * 2 + iconSpacing, "ASPECT_OVERRIDE_MATERIAL_CONTROL_TOPROW");
 
             m_columnSpacing = smallIconDialogWidth;
 
-            minimumWindowSize = (smallIconDialogWidth * 3) + scrollBarWidth + 7;
+            int minimumWindowSize = (smallIconDialogWidth * 3) + scrollBarWidth + 7;
 
             m_minimumListViewSize = minimumWindowSize;
             m_minimumWindowSize = minimumWindowSize + 8;
@@ -466,17 +462,13 @@ namespace Bentley.MstnPlatformNET.MaterialControl
 
             if (Width >= columnWidth + minimumWindowSize)
             {
-                minimumWindowSize = m_minimumWindowSize;  // pixels, full size, determined in constructor
                 int extraWidth = Width - minimumWindowSize;
-                columnWidth = m_columnSpacing;
                 int factor = extraWidth / columnWidth;
-                Size sizeOfClient = new Size(columnWidth * factor + minimumWindowSize, m_windowHeight);
-                ClientSize = sizeOfClient;
+                ClientSize = new Size(columnWidth * factor + minimumWindowSize, m_windowHeight);
             }
             else
             {
-                Size snapSize = new Size(minimumWindowSize, m_windowHeight);
-                ClientSize = snapSize;
+                ClientSize = new Size(minimumWindowSize, m_windowHeight);
             }
 
             Invalidate();
@@ -821,7 +813,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
             }
 
             // Set the popup dialog size to the editor control size
-            m_adapter.Size = new Size(m_matEditor.Size.Width, m_matEditor.Size.Height);
+            m_adapter.Size = m_matEditor.Size;
 
             m_pickerControl.WinformsControl = m_matEditor;
             m_form.AddControl(m_pickerControl);
@@ -863,7 +855,7 @@ namespace Bentley.MstnPlatformNET.MaterialControl
                     if (null != m_form.WinformsControl)
                     {
                         Bentley.MstnPlatformNET.WinForms.Adapter adapter = m_form.WinformsControl as Bentley.MstnPlatformNET.WinForms.Adapter;
-                        if ((null != adapter))
+                        if (null != adapter)
                         {
                             adapter.DetachFromMicroStation();
                             // only the parent adapter should be closed, not the child.
