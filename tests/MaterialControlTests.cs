@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Bentley.MstnPlatformNET.MaterialControl;
 using Xunit;
 
-// The control's jobs, through the control as the first commit builds it, on palettes made in a temporary folder.
+// What a user does with the control and the dialog, on palettes made in a temporary folder.
 public class MaterialControlTests : IMaterialControlUser, IDisposable
 {
     int m_finished;
